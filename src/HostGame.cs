@@ -30,4 +30,10 @@ public class HostGame : MonoBehaviour
         roomName = _name;
     }
 
+    public void OnCreateRoomClick()
+    {
+        Debug.Log("Creating room " + roomName + " for " + roomSize + " players");
+        networkManager.matchMaker.CreateMatch(roomName, roomSize, true, "", "", "", 0, 0, networkManager.OnMatchCreate);
+    }
+
 }

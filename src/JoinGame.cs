@@ -80,4 +80,12 @@ public partial class JoinGame : MonoBehaviour {
         roomList.Clear();
     }
 
+    public void JoinRoom(MatchInfoSnapshot _match)
+    {
+        Debug.Log("Joining " + _match.name);
+        ClearRoomList();
+        status.text = "Joining...";
+        networkManager.matchMaker.JoinMatch(_match.networkId, "", "", "", 0, 0, networkManager.OnMatchJoined);
+    }
+
 }

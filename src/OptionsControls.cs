@@ -7,7 +7,7 @@ public class OptionsControls : MonoBehaviour
     public Toggle fullscreenToggle;
     public Dropdown resolutionDropdown;
 
-    private AudioSource musicSource, volumeSource;
+    public AudioSource musicSource, volumeSource;
 
     private Resolution[] resolutions;
 

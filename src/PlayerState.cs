@@ -1,0 +1,7 @@
+public enum PlayerState
+{
+    STANDING,
+    WALKING,
+    DUCKING,
+    JUMPING
+}

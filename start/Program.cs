@@ -1,0 +1,285 @@
+// The start program plays the part of the Unity scenes: it builds each scene's objects as the scene and the inspector
+// would set them (sprites are blank placeholders), and the engine stand-in runs the frames. Typed lines press the
+// buttons of the scene on screen or hold keys for a number of frames; after each line one line of state is printed.
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static class Program
+{
+    // The colour legend of the level images (Resources/levels, one pixel a block, white the spawn point, transparent
+    // air), in the order of the block ids: ground, deadly, goal, conveyor left, conveyor right, spring, fan, star spike,
+    // swinging spike, weight.
+    static readonly int[] legend = { 0x000000, 0xFF0000, 0x00FF00, 0x0000FF, 0x00FFFF, 0xFFFF00, 0xFF00FF, 0xFF8000, 0x8000FF, 0x808080 };
+    static ColorToPrefab[] colorMappings;
+    static GameObject emptyBlock, roomListItem;
+    static ParticleSystem deathParticles;
+    static PlayerAnimation[] playerAnimations;
+
+    public static void Main()
+    {
+        Boot();
+        string line;
+        while (!Engine.quit && (line = Console.ReadLine()) != null)
+        {
+            try
+            {
+                Console.WriteLine(Run(line));
+            }
+            catch (NullReferenceException)
+            {
+                Console.WriteLine("not on screen: " + line);
+            }
+        }
+    }
+
+    public static void Boot()
+    {
+        Engine.Reset();
+        Screen.resolutions = new[] { new Resolution { width = 1280, height = 720, refreshRate = 60 }, new Resolution { width = 1920, height = 1080, refreshRate = 60 } };
+        Screen.currentResolution = Screen.resolutions[1];
+
+        var deadly = Block<Block>("deadly");
+        deadly.deathOnCollide = true;
+        var goal = Block<Block>("goal", true);
+        goal.victoryOnCollide = true;
+        var left = Block<Block>("conveyor left");
+        left.transportDirection = -1;
+        var right = Block<Block>("conveyor right");
+        right.transportDirection = 1;
+        var spring = Block<BlockSpring>("spring", true);
+        spring.strength = 10;
+        var fan = Block<BlockFan>("fan");
+        fan.blowStrength = 0.1f;
+        var column = fan.gameObject.AddComponent<BoxCollider2D>();
+        column.isTrigger = true;
+        column.size = new Vector2(1.28f, 7.68f);
+        column.offset = new Vector2(0, 4.48f);
+        var star = Block<BlockStarSpike>("star spike");
+        star.rotationSpeed = 3;
+        star.deathOnCollide = true;
+        var swinging = Block<BlockSwiningSpike>("swinging spike");
+        swinging.speed = 2;
+        swinging.deathOnCollide = true;
+        new GameObject("spike").transform.SetParent(swinging.transform);
+        var weight = Block<BlockWeight>("weight");
+        weight.gameObject.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Static;
+        var hanging = new GameObject("hanging weight");
+        weight.transform.SetParent(hanging.transform);
+        for (int i = 1; i <= 3; i++)
+        {
+            var link = new GameObject("chain");
+            link.AddComponent<SpriteRenderer>();
+            var chain = link.AddComponent<BlockWeightChain>();
+            chain.weight = weight;
+            chain.chainPosition = i;
+            link.transform.position = new Vector3(0, -(i - 1) * 1.28f, 0);
+            link.transform.SetParent(hanging.transform);
+        }
+        GameObject[] blocks = { Block<Block>("ground").gameObject, deadly.gameObject, goal.gameObject, left.gameObject, right.gameObject, spring.gameObject, fan.gameObject, star.gameObject, swinging.gameObject, hanging };
+        colorMappings = legend.Select((rgb, i) => new ColorToPrefab { color = Colour(rgb), prefab = blocks[i] }).ToArray();
+
+        emptyBlock = new GameObject("empty block");
+        emptyBlock.AddComponent<SpriteRenderer>();
+        roomListItem = new GameObject("room");
+        roomListItem.AddComponent<RoomListItem>().roomNameText = roomListItem.AddComponent<Text>();
+        deathParticles = new GameObject("death particles").AddComponent<ParticleSystem>();
+        deathParticles.gameObject.AddComponent<ParticleSystemAutoDestroy>();
+        playerAnimations = new[] { "red", "blue", "green", "yellow" }.Select(colour =>
+        {
+            var animation = new GameObject(colour).AddComponent<PlayerAnimation>();
+            animation.spriteStanding = new Sprite { name = colour + " standing" };
+            animation.spriteJumping = new Sprite { name = colour + " jumping" };
+            animation.spriteDucking = new Sprite { name = colour + " ducking" };
+            animation.controllerWalking = new RuntimeAnimatorController { name = colour + " walking" };
+            return animation;
+        }).ToArray();
+
+        Engine.scenes["menu"] = Menu;
+        Engine.scenes["game"] = Game;
+        Engine.scenes["multiplayer_lobby"] = Lobby;
+        Engine.scenes["options"] = Options;
+        Engine.scenes["level_generator"] = () =>
+        {
+            var generator = new GameObject("Level Generator").AddComponent<LevelGenerator>();
+            generator.map = (Texture2D)Resources.Load("levels/level_001", typeof(Texture2D));
+            generator.colorMappings = colorMappings;
+        };
+        Engine.scenes["level_creator"] = () => new GameObject("Level Creator").AddComponent<LevelCreator>().emptyBlock = emptyBlock;
+        SceneManager.LoadScene("menu");
+        Engine.Frame();
+    }
+
+    static T Block<T>(string name, bool trigger = false) where T : Block, new()
+    {
+        var block = new GameObject(name);
+        var box = block.AddComponent<BoxCollider2D>();
+        box.size = new Vector2(1.28f, 1.28f);
+        box.isTrigger = trigger;
+        return block.AddComponent<T>();
+    }
+
+    static Color Colour(int rgb)
+    {
+        return new Color((rgb >> 16) / 255f, (rgb >> 8 & 255) / 255f, (rgb & 255) / 255f);
+    }
+
+    static void Menu()
+    {
+        new GameObject("GameSettings").AddComponent<GameBehaviour>();
+        new GameObject("Menu").AddComponent<ButtonControls>();
+    }
+
+    static void Game()
+    {
+        new GameObject("Main Camera").AddComponent<Camera>();
+        var world = new GameObject("World");
+        var loader = world.AddComponent<LevelLoader>();
+        loader.spawnPoint = new ColorToPrefab { color = Colour(0xFFFFFF) };
+        loader.colorMappings = colorMappings;
+        world.AddComponent<World>();
+
+        var body = new GameObject("Player") { layer = 2 };
+        body.AddComponent<SpriteRenderer>();
+        body.AddComponent<Animator>();
+        body.AddComponent<Rigidbody2D>();
+        var box = body.AddComponent<BoxCollider2D>();
+        box.size = new Vector2(1, 1.2f);
+        box.offset = new Vector2(0, 0.6f);
+        var setup = body.AddComponent<PlayerSetup>();
+        body.AddComponent<PlayerNetworking>();
+        var identity = body.AddComponent<NetworkIdentity>();
+        var player = body.AddComponent<Player>();
+        player.deathParticleSystem = deathParticles;
+        player.speed = 4;
+        player.jumpStrength = 6;
+        player.jumpTime = 0.15f;
+        player.respawnDelay = 1;
+        player.playerAnimations = playerAnimations;
+
+        // Online, this machine's player is the local, networked one.
+        var manager = NetworkManager.singleton;
+        player.forceOfflinePlay = !(manager && manager.matchInfo != null);
+        if (!player.forceOfflinePlay)
+        {
+            setup.isLocalPlayer = true;
+            identity.netId = new NetworkInstanceId((uint)manager.matchInfo.nodeId);
+        }
+    }
+
+    static void Lobby()
+    {
+        new GameObject("NetworkManager").AddComponent<NetworkManager>().onlineScene = "game";
+        new GameObject("HostGame").AddComponent<HostGame>();
+        var join = new GameObject("JoinGame").AddComponent<JoinGame>();
+        Inspect(join, "status", new GameObject("Status").AddComponent<Text>());
+        Inspect(join, "roomListObjectPrefab", roomListItem);
+        Inspect(join, "roomListParent", new GameObject("Room List").transform);
+    }
+
+    // Sets a private [SerializeField] as the inspector does.
+    static void Inspect(object target, string field, object value)
+    {
+        target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
+    }
+
+    static void Options()
+    {
+        var options = new GameObject("Options").AddComponent<OptionsControls>();
+        options.fullscreenToggle = options.gameObject.AddComponent<Toggle>();
+        options.resolutionDropdown = new GameObject("Resolution").AddComponent<Dropdown>();
+        options.musicSource = new GameObject("Music").AddComponent<AudioSource>();
+        options.volumeSource = new GameObject("Sound").AddComponent<AudioSource>();
+        new GameObject("Texture Quality").AddComponent<Dropdown>().options.AddRange(new[] { "Full", "Half", "Quarter", "Eighth" }.Select(text => new Dropdown.OptionData(text)));
+    }
+
+    static T Find<T>(string name)
+    {
+        return GameObject.Find(name).GetComponent<T>();
+    }
+
+    static Dropdown Pick(string name, string value)
+    {
+        var dropdown = Find<Dropdown>(name);
+        dropdown.value = int.Parse(value);
+        return dropdown;
+    }
+
+    // Runs one typed line: a button or field of the scene on screen, then a frame; or keys held for a number of
+    // frames ("d space 20", "wait 50"). Returns the line of state.
+    public static string Run(string line)
+    {
+        string[] words = line.Trim().Split(' ');
+        string value = string.Join(" ", words.Skip(1));
+        int frames = 1;
+        switch (words[0].ToLowerInvariant())
+        {
+            case "play": Find<ButtonControls>("Menu").OnPlayLocalClick(); break;
+            case "multiplayer": Find<ButtonControls>("Menu").OnMultiplayerClick(); break;
+            case "options": Find<ButtonControls>("Menu").OnOptionsClick(); break;
+            case "quit": Find<ButtonControls>("Menu").OnQuitClick(); break;
+            case "fullscreen":
+                Find<Toggle>("Options").isOn = value == "on";
+                Find<OptionsControls>("Options").OnFullscreenToggle(value == "on");
+                break;
+            case "resolution": Find<OptionsControls>("Options").OnResolutionChanged(Pick("Resolution", value)); break;
+            case "quality": Find<OptionsControls>("Options").OnTextureQualityChanged(Pick("Texture Quality", value)); break;
+            case "music": Find<OptionsControls>("Options").OnMusicChanged(float.Parse(value)); break;
+            case "volume": Find<OptionsControls>("Options").OnVolumeChanged(float.Parse(value)); break;
+            case "apply": Find<OptionsControls>("Options").ApplyChanges(); break;
+            case "name": Find<HostGame>("HostGame").SetRoomName(value); break;
+            case "create": Find<HostGame>("HostGame").OnCreateRoomClick(); break;
+            case "refresh": Find<JoinGame>("JoinGame").RefreshRoomList(); break;
+            case "join": Rooms()[int.Parse(value) - 1].JoinRoom(); break;
+            case "load": SceneManager.LoadScene(value); break;
+            case "drag":
+                foreach (var behaviour in Engine.objects.SelectMany(g => g.GetComponents<MonoBehaviour>()).ToList())
+                {
+                    Engine.Send(behaviour, "OnMouseDrag");
+                }
+                break;
+            default:
+                int.TryParse(words[words.Length - 1], out frames);
+                foreach (string word in words)
+                {
+                    if (Enum.TryParse(word, true, out KeyCode key) && !char.IsDigit(word[0]))
+                    {
+                        Engine.keys.Add(key);
+                    }
+                }
+                break;
+        }
+        for (int i = 0; i < frames; i++)
+        {
+            Engine.Frame();
+        }
+        Engine.keys.Clear();
+        return State();
+    }
+
+    static RoomListItem[] Rooms()
+    {
+        return Engine.objects.Where(g => g).Select(g => g.GetComponent<RoomListItem>()).Where(room => room != null).ToArray();
+    }
+
+    static string State()
+    {
+        string state = "scenes: " + string.Join(", ", SceneManager.loaded);
+        var status = GameObject.Find("Status");
+        if (status)
+        {
+            state += " | " + status.GetComponent<Text>().text + string.Concat(Rooms().Select((room, i) => " | " + (i + 1) + ": " + room.roomNameText.text));
+        }
+        var player = GameObject.Find("Player");
+        if (player)
+        {
+            var sprite = player.GetComponent<SpriteRenderer>();
+            string look = sprite.sprite ? sprite.sprite.name : player.GetComponent<Animator>().runtimeAnimatorController?.name;
+            state += " | level " + Find<World>("World").GetCurrentLevelID() + " | player at " + player.transform.position + ", " + look + (sprite.enabled ? ", alive" : ", dead");
+        }
+        return state;
+    }
+}
