@@ -1,8 +1,8 @@
-// The start program plays the part of the Unity scenes: it builds each scene's objects as the scene and the inspector
-// would set them (sprites are blank placeholders), and the engine stand-in runs the frames. Typed lines press the
-// buttons of the scene on screen or hold keys for a number of frames; after each line one line of state is printed.
+// The start program plays the part of the Unity scenes: it builds their objects as the scene and the inspector would
+// (sprites are blank placeholders) and runs the frames.
 using System;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
@@ -10,9 +10,8 @@ using UnityEngine.UI;
 
 public static class Program
 {
-    // The colour legend of the level images (Resources/levels, one pixel a block, white the spawn point, transparent
-    // air), in the order of the block ids: ground, deadly, goal, conveyor left, conveyor right, spring, fan, star spike,
-    // swinging spike, weight.
+    // The colours of the level images (white is the spawn point), in block id order: ground, deadly, goal, conveyor
+    // left, conveyor right, spring, fan, star spike, swinging spike, weight.
     static readonly int[] legend = { 0x000000, 0xFF0000, 0x00FF00, 0x0000FF, 0x00FFFF, 0xFFFF00, 0xFF00FF, 0xFF8000, 0x8000FF, 0x808080 };
     static ColorToPrefab[] colorMappings;
     static GameObject emptyBlock, roomListItem;
@@ -25,14 +24,7 @@ public static class Program
         string line;
         while (!Engine.quit && (line = Console.ReadLine()) != null)
         {
-            try
-            {
-                Console.WriteLine(Run(line));
-            }
-            catch (NullReferenceException)
-            {
-                Console.WriteLine("not on screen: " + line);
-            }
+            Console.WriteLine(Run(line));
         }
     }
 
@@ -42,44 +34,47 @@ public static class Program
         Screen.resolutions = new[] { new Resolution { width = 1280, height = 720, refreshRate = 60 }, new Resolution { width = 1920, height = 1080, refreshRate = 60 } };
         Screen.currentResolution = Screen.resolutions[1];
 
-        var deadly = Block<Block>("deadly");
-        deadly.deathOnCollide = true;
-        var goal = Block<Block>("goal", true);
-        goal.victoryOnCollide = true;
-        var left = Block<Block>("conveyor left");
-        left.transportDirection = -1;
-        var right = Block<Block>("conveyor right");
-        right.transportDirection = 1;
-        var spring = Block<BlockSpring>("spring", true);
-        spring.strength = 10;
-        var fan = Block<BlockFan>("fan");
-        fan.blowStrength = 0.1f;
-        var column = fan.gameObject.AddComponent<BoxCollider2D>();
-        column.isTrigger = true;
-        column.size = new Vector2(1.28f, 7.68f);
-        column.offset = new Vector2(0, 4.48f);
-        var star = Block<BlockStarSpike>("star spike");
-        star.rotationSpeed = 3;
-        star.deathOnCollide = true;
-        var swinging = Block<BlockSwiningSpike>("swinging spike");
-        swinging.speed = 2;
-        swinging.deathOnCollide = true;
-        new GameObject("spike").transform.SetParent(swinging.transform);
-        var weight = Block<BlockWeight>("weight");
-        weight.gameObject.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Static;
-        var hanging = new GameObject("hanging weight");
-        weight.transform.SetParent(hanging.transform);
+        GameObject[] blocks =
+        {
+            Block<Block>("ground", false, block => { }),
+            Block<Block>("deadly", false, block => block.deathOnCollide = true),
+            Block<Block>("goal", true, block => block.victoryOnCollide = true),
+            Block<Block>("conveyor left", false, block => block.transportDirection = -1),
+            Block<Block>("conveyor right", false, block => block.transportDirection = 1),
+            Block<BlockSpring>("spring", true, spring => spring.strength = 10),
+            Block<BlockFan>("fan", false, fan =>
+            {
+                fan.blowStrength = 0.1f;
+                var column = fan.gameObject.AddComponent<BoxCollider2D>();
+                column.isTrigger = true;
+                column.size = new Vector2(1.28f, 7.68f);
+                column.offset = new Vector2(0, 4.48f);
+            }),
+            Block<BlockStarSpike>("star spike", false, star =>
+            {
+                star.rotationSpeed = 3;
+                star.deathOnCollide = true;
+            }),
+            Block<BlockSwiningSpike>("swinging spike", false, swinging =>
+            {
+                swinging.speed = 2;
+                swinging.deathOnCollide = true;
+                new GameObject("spike").transform.parent = swinging.transform;
+            }),
+            new GameObject("hanging weight")
+        };
+        var weight = Block<BlockWeight>("weight", false, block => block.gameObject.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Static);
+        weight.transform.parent = blocks[9].transform;
         for (int i = 1; i <= 3; i++)
         {
             var link = new GameObject("chain");
             link.AddComponent<SpriteRenderer>();
             var chain = link.AddComponent<BlockWeightChain>();
-            chain.weight = weight;
+            chain.weight = weight.GetComponent<BlockWeight>();
             chain.chainPosition = i;
-            link.transform.position = new Vector3(0, -(i - 1) * 1.28f, 0);
-            link.transform.SetParent(hanging.transform);
+            link.transform.position = new Vector3(0, (1 - i) * 1.28f, 0);
+            link.transform.parent = blocks[9].transform;
         }
-        GameObject[] blocks = { Block<Block>("ground").gameObject, deadly.gameObject, goal.gameObject, left.gameObject, right.gameObject, spring.gameObject, fan.gameObject, star.gameObject, swinging.gameObject, hanging };
         colorMappings = legend.Select((rgb, i) => new ColorToPrefab { color = Colour(rgb), prefab = blocks[i] }).ToArray();
 
         emptyBlock = new GameObject("empty block");
@@ -113,13 +108,14 @@ public static class Program
         Engine.Frame();
     }
 
-    static T Block<T>(string name, bool trigger = false) where T : Block, new()
+    static GameObject Block<T>(string name, bool trigger, Action<T> set) where T : Block, new()
     {
         var block = new GameObject(name);
         var box = block.AddComponent<BoxCollider2D>();
         box.size = new Vector2(1.28f, 1.28f);
         box.isTrigger = trigger;
-        return block.AddComponent<T>();
+        set(block.AddComponent<T>());
+        return block;
     }
 
     static Color Colour(int rgb)
@@ -183,7 +179,7 @@ public static class Program
     // Sets a private [SerializeField] as the inspector does.
     static void Inspect(object target, string field, object value)
     {
-        target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
     }
 
     static void Options()
@@ -193,12 +189,12 @@ public static class Program
         options.resolutionDropdown = new GameObject("Resolution").AddComponent<Dropdown>();
         options.musicSource = new GameObject("Music").AddComponent<AudioSource>();
         options.volumeSource = new GameObject("Sound").AddComponent<AudioSource>();
-        new GameObject("Texture Quality").AddComponent<Dropdown>().options.AddRange(new[] { "Full", "Half", "Quarter", "Eighth" }.Select(text => new Dropdown.OptionData(text)));
+        new GameObject("Texture Quality").AddComponent<Dropdown>();
     }
 
-    static T Find<T>(string name)
+    static T Find<T>(string name) where T : Component
     {
-        return GameObject.Find(name).GetComponent<T>();
+        return GameObject.Find(name)?.GetComponent<T>();
     }
 
     static Dropdown Pick(string name, string value)
@@ -208,41 +204,34 @@ public static class Program
         return dropdown;
     }
 
-    // Runs one typed line: a button or field of the scene on screen, then a frame; or keys held for a number of
-    // frames ("d space 20", "wait 50"). Returns the line of state.
+    // Runs a typed line: a button or field of the scene on screen, then a frame, or keys held for some frames.
     public static string Run(string line)
     {
         string[] words = line.Trim().Split(' ');
         string value = string.Join(" ", words.Skip(1));
+        var menu = Find<ButtonControls>("Menu");
+        var options = Find<OptionsControls>("Options");
         int frames = 1;
         switch (words[0].ToLowerInvariant())
         {
-            case "play": Find<ButtonControls>("Menu").OnPlayLocalClick(); break;
-            case "multiplayer": Find<ButtonControls>("Menu").OnMultiplayerClick(); break;
-            case "options": Find<ButtonControls>("Menu").OnOptionsClick(); break;
-            case "quit": Find<ButtonControls>("Menu").OnQuitClick(); break;
-            case "fullscreen":
-                Find<Toggle>("Options").isOn = value == "on";
-                Find<OptionsControls>("Options").OnFullscreenToggle(value == "on");
-                break;
-            case "resolution": Find<OptionsControls>("Options").OnResolutionChanged(Pick("Resolution", value)); break;
-            case "quality": Find<OptionsControls>("Options").OnTextureQualityChanged(Pick("Texture Quality", value)); break;
-            case "music": Find<OptionsControls>("Options").OnMusicChanged(float.Parse(value)); break;
-            case "volume": Find<OptionsControls>("Options").OnVolumeChanged(float.Parse(value)); break;
-            case "apply": Find<OptionsControls>("Options").ApplyChanges(); break;
+            case "play": menu.OnPlayLocalClick(); break;
+            case "multiplayer": menu.OnMultiplayerClick(); break;
+            case "options": menu.OnOptionsClick(); break;
+            case "quit": menu.OnQuitClick(); break;
+            case "fullscreen": options.OnFullscreenToggle(options.fullscreenToggle.isOn = value == "on"); break;
+            case "resolution": options.OnResolutionChanged(Pick("Resolution", value)); break;
+            case "quality": options.OnTextureQualityChanged(Pick("Texture Quality", value)); break;
+            case "music": options.OnMusicChanged(float.Parse(value)); break;
+            case "volume": options.OnVolumeChanged(float.Parse(value)); break;
+            case "apply": options.ApplyChanges(); break;
             case "name": Find<HostGame>("HostGame").SetRoomName(value); break;
             case "create": Find<HostGame>("HostGame").OnCreateRoomClick(); break;
             case "refresh": Find<JoinGame>("JoinGame").RefreshRoomList(); break;
             case "join": Rooms()[int.Parse(value) - 1].JoinRoom(); break;
             case "load": SceneManager.LoadScene(value); break;
-            case "drag":
-                foreach (var behaviour in Engine.objects.SelectMany(g => g.GetComponents<MonoBehaviour>()).ToList())
-                {
-                    Engine.Send(behaviour, "OnMouseDrag");
-                }
-                break;
+            case "drag": Engine.Send(Find<LevelCreator>("Level Creator"), "OnMouseDrag"); break;
             default:
-                int.TryParse(words[words.Length - 1], out frames);
+                int.TryParse(words.Last(), out frames);
                 foreach (string word in words)
                 {
                     if (Enum.TryParse(word, true, out KeyCode key) && !char.IsDigit(word[0]))

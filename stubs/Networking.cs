@@ -1,6 +1,5 @@
-// Stand-in for Unity's networking and its matchmaking service (a game's server), not Unity's own: only what the game
-// calls, under Unity's names. The rooms live in rooms.json in Application.persistentDataPath, so that a second run of
-// the game on this machine lists and joins the room that the first created. All players of a run live in this process.
+// Stand-in for Unity's networking and matchmaking service, not Unity's: only what the game calls. Rooms live in
+// persistentDataPath/rooms.json, so a second run lists and joins them; all players of a run live in this process.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -65,7 +64,7 @@ namespace UnityEngine.Networking.Match
                     callback(false, e.Message, null);
                     return;
                 }
-                callback(true, "", rooms.Where(r => r.name.Contains(matchNameFilter)).Skip(startPageNumber * resultPageSize).Take(resultPageSize).ToList());
+                callback(true, "", rooms);
             });
         }
 
