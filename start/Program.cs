@@ -24,7 +24,14 @@ public static class Program
         string line;
         while (!Engine.quit && (line = Console.ReadLine()) != null)
         {
-            Console.WriteLine(Run(line));
+            try
+            {
+                Console.WriteLine(Run(line));
+            }
+            catch (NullReferenceException)
+            {
+                Console.WriteLine("not on this screen: " + line);
+            }
         }
     }
 
