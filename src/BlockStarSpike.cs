@@ -11,6 +11,6 @@ public class BlockStarSpike : Block
 
     void Update()
     {
-        transform.eulerAngles = transform.eulerAngles + new Vector3(0, 0, rotationSpeed);
+        transform.eulerAngles = transform.eulerAngles + new Vector3(0, 0, rotationSpeed * Time.deltaTime);
     }
 }

@@ -11,6 +11,6 @@ public class BlockSwiningSpike : Block
 
     void Update()
     {
-        transform.GetChild(0).transform.eulerAngles = transform.GetChild(0).transform.eulerAngles + new Vector3(0, 0, speed);
+        transform.GetChild(0).transform.eulerAngles = transform.GetChild(0).transform.eulerAngles + new Vector3(0, 0, speed * Time.deltaTime);
     }
 }

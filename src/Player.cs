@@ -51,10 +51,10 @@ public class Player : MonoBehaviour
                 playerNetworking.Init(NetworkManager.singleton.client, world);
             }
 
-            color = GetComponent<NetworkIdentity>().netId.Value;
+            color = GetComponent<NetworkIdentity>().netId.Value % (uint)playerAnimations.Length;
         }
 
-        distToGround = 0;
+        distToGround = GetComponent<Collider2D>().bounds.extents.y + 0.01f;
 
         Respawn();
     }

@@ -15,11 +15,14 @@ public class PlayerNetworking : NetworkBehaviour
         this.networkClient = networkClient;
         this.world = world;
 
-        MatchInfo matchInfo = NetworkManager.singleton.matchInfo;
-        NetworkServer.Listen(matchInfo, 9000);
-        NetworkManager.singleton.StartServer(matchInfo);
+        if (isServer)
+        {
+            MatchInfo matchInfo = NetworkManager.singleton.matchInfo;
+            NetworkServer.Listen(matchInfo, 9000);
+            NetworkManager.singleton.StartServer(matchInfo);
+        }
 
-        NetworkServer.RegisterHandler(MsgNewLevel, OnServerNewLevelMessage);
+        networkClient.RegisterHandler(MsgNewLevel, OnServerNewLevelMessage);
     }
 
     public bool IsConnected()

@@ -59,12 +59,12 @@ public static class Program
             }),
             Block<BlockStarSpike>("star spike", false, star =>
             {
-                star.rotationSpeed = 3;
+                star.rotationSpeed = 150;
                 star.deathOnCollide = true;
             }),
             Block<BlockSwiningSpike>("swinging spike", false, swinging =>
             {
-                swinging.speed = 2;
+                swinging.speed = 100;
                 swinging.deathOnCollide = true;
                 new GameObject("spike").transform.parent = swinging.transform;
             }),
@@ -145,15 +145,14 @@ public static class Program
         loader.colorMappings = colorMappings;
         world.AddComponent<World>();
 
-        var body = new GameObject("Player") { layer = 2 };
+        var body = new GameObject("Player");
         body.AddComponent<SpriteRenderer>();
         body.AddComponent<Animator>();
         body.AddComponent<Rigidbody2D>();
         var box = body.AddComponent<BoxCollider2D>();
         box.size = new Vector2(1, 1.2f);
-        box.offset = new Vector2(0, 0.6f);
         var setup = body.AddComponent<PlayerSetup>();
-        body.AddComponent<PlayerNetworking>();
+        var networking = body.AddComponent<PlayerNetworking>();
         var identity = body.AddComponent<NetworkIdentity>();
         var player = body.AddComponent<Player>();
         player.deathParticleSystem = deathParticles;
@@ -169,6 +168,7 @@ public static class Program
         if (!player.forceOfflinePlay)
         {
             setup.isLocalPlayer = true;
+            networking.isServer = manager.matchInfo.nodeId == 0;
             identity.netId = new NetworkInstanceId((uint)manager.matchInfo.nodeId);
         }
     }

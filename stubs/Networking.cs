@@ -113,7 +113,13 @@ namespace UnityEngine.Networking
         public TMsg ReadMessage<TMsg>() where TMsg : MessageBase, new() => (TMsg)message;
     }
 
-    public class NetworkClient { }
+    // A message sent to all reaches the handler that a client of this process registered for its type.
+    public class NetworkClient
+    {
+        internal static Dictionary<short, NetworkMessageDelegate> handlers = new Dictionary<short, NetworkMessageDelegate>();
+
+        public void RegisterHandler(short msgType, NetworkMessageDelegate handler) => handlers[msgType] = handler;
+    }
 
     public struct NetworkInstanceId
     {
@@ -132,21 +138,16 @@ namespace UnityEngine.Networking
 
     public class NetworkBehaviour : MonoBehaviour
     {
-        public bool isLocalPlayer;
+        public bool isLocalPlayer, isServer;
     }
 
-    // A message sent to all reaches the handler registered for its type in this process.
     public static class NetworkServer
     {
-        static Dictionary<short, NetworkMessageDelegate> handlers = new Dictionary<short, NetworkMessageDelegate>();
-
         public static bool Listen(MatchInfo matchInfo, int listenPort) => true;
-
-        public static void RegisterHandler(short msgType, NetworkMessageDelegate handler) => handlers[msgType] = handler;
 
         public static bool SendToAll(short msgType, MessageBase msg)
         {
-            if (handlers.TryGetValue(msgType, out var handler)) handler(new NetworkMessage { msgType = msgType, message = msg });
+            if (NetworkClient.handlers.TryGetValue(msgType, out var handler)) handler(new NetworkMessage { msgType = msgType, message = msg });
             return true;
         }
     }

@@ -97,8 +97,8 @@ public class GameTests
     {
         var player = Play(1, 1.28f, -10.24f);
         var body = player.GetComponent<Rigidbody2D>();
-        Assert.EndsWith("(1.28, -10.88, 0.00), red standing, alive", Run("wait 30"));
-        Assert.EndsWith("(2.08, -10.88, 0.00), red walking, alive", Run("d 10"));
+        Assert.EndsWith("(1.28, -10.28, 0.00), red standing, alive", Run("wait 30"));
+        Assert.EndsWith("(2.08, -10.28, 0.00), red walking, alive", Run("d 10"));
         Assert.False(player.GetComponent<SpriteRenderer>().flipX);
         Run("leftarrow 1");
         Assert.True(player.GetComponent<SpriteRenderer>().flipX);
@@ -114,7 +114,7 @@ public class GameTests
     [Fact]
     public void PlayerDiesOnTrapsAndRespawns()
     {
-        Play(1, 15.36f, -10.88f);
+        Play(1, 15.36f, -10.28f);
         Assert.EndsWith("(1.28, -10.24, 0.00), red standing, dead", Run("wait 1"));
         Assert.NotNull(GameObject.Find("death particles"));
         Assert.EndsWith("alive", Run("wait 55"));
@@ -126,20 +126,20 @@ public class GameTests
     [Fact]
     public void GoalTakesThePlayerToTheNextLevel()
     {
-        Play(1, 18, -10.88f);
+        Play(1, 18, -10.28f);
         Assert.Contains("level 2", Run("d 5"));
     }
 
     [Fact]
     public void ConveyorSpringAndFanMoveThePlayer()
     {
-        var player = Play(1, 5.12f, -10.88f);
+        var player = Play(1, 5.12f, -10.28f);
         Run("wait 30");
         Assert.True(player.transform.position.x > 5.8f);
-        Play(2, 10.24f, -10.88f);
+        Play(2, 10.24f, -10.28f);
         Run("wait 15");
         Assert.True(player.transform.position.y > -9);
-        Play(2, 15.36f, -10.5f);
+        Play(2, 15.36f, -9.9f);
         Run("wait 40");
         Assert.True(player.transform.position.y > -10.2f);
     }
@@ -155,7 +155,7 @@ public class GameTests
     [Fact]
     public void WeightDropsKillsRestsAndRisesBack()
     {
-        Play(2, 12.8f, -10.88f);
+        Play(2, 12.8f, -10.28f);
         var weight = First<BlockWeight>();
         Assert.EndsWith("dead", Run("wait 40"));
         Run("wait 50");
