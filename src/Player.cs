@@ -28,7 +28,7 @@ public class Player : MonoBehaviour
     private bool dead;
     private bool hasJumped;
     private float distToGround;
-    private float deathStampMs;
+    private float deathTime;
 
     private float startJumpTime;
 
@@ -63,7 +63,7 @@ public class Player : MonoBehaviour
     // Mainly for respawn functionality
     void Update()
     {
-        if (dead && Time.time - deathStampMs > respawnDelay)
+        if (dead && Time.time - deathTime > respawnDelay)
         {
             Respawn();
         }
@@ -167,9 +167,9 @@ public class Player : MonoBehaviour
         {
             if (block.transportDirection != 0)
             {
-                float speed = 2;
+                float transportSpeed = 2;
                 Vector3 velocity = transform.GetComponent<Rigidbody2D>().velocity;
-                velocity.x = speed * block.transportDirection;
+                velocity.x = transportSpeed * block.transportDirection;
                 transform.GetComponent<Rigidbody2D>().velocity = velocity;
             }
         }
@@ -187,9 +187,9 @@ public class Player : MonoBehaviour
             }
             if (block.transportDirection != 0)
             {
-                float speed = 2;
+                float transportSpeed = 2;
                 Vector3 velocity = transform.GetComponent<Rigidbody2D>().velocity;
-                velocity.x = speed * block.transportDirection;
+                velocity.x = transportSpeed * block.transportDirection;
                 transform.GetComponent<Rigidbody2D>().velocity = velocity;
             }
         }
@@ -224,7 +224,7 @@ public class Player : MonoBehaviour
         var deathParticleSys = Instantiate(deathParticleSystem, transform.position, Quaternion.identity);
         deathParticleSys.Play();
         dead = true;
-        deathStampMs = Time.time;
+        deathTime = Time.time;
         transform.position = world.GetPlayerSpawn();
         GetComponent<Renderer>().enabled = false;
     }
