@@ -103,8 +103,7 @@ public class BlockWeight : Block
         RaycastHit2D hit = Physics2D.Raycast(pos + new Vector3(0, -0.7f, 0), -Vector3.up, 5.0f, -1);
         if (hit.collider != null)
         {
-            GameObject tmpObj = hit.collider.gameObject;
-            Player player = tmpObj.GetComponent<Player>();
+            Player player = hit.collider.gameObject.GetComponent<Player>();
             return player != null;
         }
         else
