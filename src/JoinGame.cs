@@ -4,7 +4,7 @@ using UnityEngine.Networking;
 using UnityEngine.Networking.Match;
 using UnityEngine.UI;
 
-public partial class JoinGame : MonoBehaviour {
+public class JoinGame : MonoBehaviour {
 
     private NetworkManager networkManager;
 
